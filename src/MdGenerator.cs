@@ -72,11 +72,11 @@ public class MdGenerator
         if (config.OutputPath is null)
         {
             // With no OutputPath set, one folder per dimension is used, e.g. aliases lang and os
-            // give "{lang}\{os}".
+            // give "{lang}/{os}" (with the platform's directory separator).
             if (config.Dimensions is not null && config.Dimensions.Any())
             {
                 var brackets = Brackets.GetBrackets(BracketTypes.CurlyBrackets);
-                config.OutputPath = string.Join('\\', config.Dimensions.Select(d => brackets.Item1 + d.Alias + brackets.Item2));
+                config.OutputPath = string.Join(Path.DirectorySeparatorChar, config.Dimensions.Select(d => brackets.Item1 + d.Alias + brackets.Item2));
             }
         }
 
@@ -135,7 +135,7 @@ public class MdGenerator
             Config = config,
             Dict = CreateDictionary(config, combination, currentDir),
             DictLoader = GetDictionary,
-            Params = combination.ToDictionary(dv => dv.Key, dv => dv.Value),
+            Params = combination.ToDictionary(dv => dv.Key, dv => (object)dv.Value),
             TemplateFiles = new()
         };
 
@@ -171,7 +171,7 @@ public class MdGenerator
     private IResourceDictionary LoadDictionary(string dictFilePath, bool watchable)
     {
         var ext = Path.GetExtension(dictFilePath).ToLower();
-        var dictionary = ext switch
+        ResourceDictionary dictionary = ext switch
         {
             ".resx" => ResxResourceDictionary.Load(dictFilePath),
             ".json" => NestedStructureJsonDictionary.Load(dictFilePath),

@@ -1,10 +1,7 @@
 using MarkupGenerator.Core.Parsers;
-using MarkupGenerator.Core.Parsers.TemplateParser;
+using static MarkupGenerator.Core.Parsers.TemplateParser;
 using MarkupGenerator.Core.TemplateExpressions.Base;
 using MarkupGenerator.Core.TemplateExpressions.Expressions;
-using MarkupGenerator.Core.TemplateExpressions.Functions;
-using MarkupGenerator.Core.TemplateExpressions.Functions.Logical;
-using MarkupGenerator.Core.TemplateExpressions.Functions.Selecting;
 
 namespace MarkupGenerator.Core.TemplateExpressions;
 

@@ -1,0 +1,8 @@
+namespace MarkupGenerator.Core.TemplateExpressions.Base;
+
+internal enum ExpressionTypes
+{
+    Boolean,
+    String,
+    Any
+}
