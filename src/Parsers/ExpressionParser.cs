@@ -59,7 +59,8 @@ internal static class ExpressionParser
                 switch (symbol)
                 {
                     case '(':
-                        // New part of the expression
+                        // A word just before '(' ends here; then a new part of the expression
+                        appendWord();
                         s.Push(new List<ExpressionParts>());
                         break;
 

@@ -129,10 +129,10 @@ public class JobTests
         using var site = new TestSite()
             .With("t.md", "<% lower \"ABC\" %>|<% upper \"abc\" %>|<% capitalize \"hello world\" %>|<% camelcase \"hello big world\" %>|"
                 + "<% snakecase \"helloBigWorld\" %>|<% dashcase \"hello_big world\" %>|<% concat \"a\" \"b\" \"c\" %>|"
-                + "<% notnull \"\" (get \"nope\") \"first\" %>|<% cond (eq \"a\" \"b\") \"yes\" \"no\" %>\n")
+                + "<% notnull \"\" (get \"nope\") \"first\" %>|<% cond (eq \"a\" \"b\") \"yes\" \"no\" %>|<% upper(concat \"a\" \"b\") %>\n")
             .Generate();
 
-        Assert.Equal("abc|ABC|Hello World|HelloBigWorld|hello_big_world|hello-big-world|abc|first|no\n", site.Page("_index.md"));
+        Assert.Equal("abc|ABC|Hello World|HelloBigWorld|hello_big_world|hello-big-world|abc|first|no|AB\n", site.Page("_index.md"));
     }
 
     [Fact]
