@@ -50,7 +50,7 @@ namespace MarkupGenerator.Core.TemplateExpressions
 
 			// Any space, dash or underscore selects separator splitting; only input with none of
 			// them is split on capitals.
-			if (!(!input.Contains(' ') && !input.Contains('-')) || input.Contains('_'))
+			if (input.Contains(' ') || input.Contains('-') || input.Contains('_'))
 			{
 				// Separated words - split by whitespace, dash or underscore
 				words = input.Split(' ', '-', '_');
