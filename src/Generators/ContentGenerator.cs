@@ -204,9 +204,7 @@ namespace MarkupGenerator.Core.Generators
 
       string content = File.ReadAllText(configFilePath);
 
-      TemplateConfig config = ReadTemplateConfig(content, configFilePath, processedConfigFiles);
-
-      return config;
+      return ReadTemplateConfig(content, configFilePath, processedConfigFiles);
     }
   }
 }

@@ -44,7 +44,7 @@ internal abstract class ResourceDictionary : IResourceDictionary
         if (dictionaries.Length == 0)
             return Empty();
         if (dictionaries.Length == 1)
-            return dictionaries[0]!;
+            return dictionaries[0];
         return new CombinedDictionary(dictionaries);
     }
 }

@@ -151,8 +151,7 @@ namespace MarkupGenerator.Core.TemplateExpressions
 					if (operands.Any(op => !op.IsBoolean()))
 						throw new Exception($"Only boolean operands is allowed for the \"{exprAlias}\" expression.");
 
-					ITemplateExpression expr = exprAlias == "and" ? new AndExpr(operands) : new OrExpr(operands);
-					return expr;
+					return exprAlias == "and" ? new AndExpr(operands) : new OrExpr(operands);
 				}
 				case "not":
 				{
