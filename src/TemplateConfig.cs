@@ -93,17 +93,17 @@ internal class TemplateConfig
             {
                 if (GenerationRules.Include is not null)
                 {
-                    foreach (var dv in GenerationRules.Include)
+                    foreach (var rule in GenerationRules.Include)
                     {
-                        ValidateConstraintExpr("include", dv, dimDict);
+                        ValidateConstraintExpr("include", rule, dimDict);
                     }
                 }
 
                 if (GenerationRules.Exclude is not null)
                 {
-                    foreach (var gd in GenerationRules.Exclude)
+                    foreach (var rule in GenerationRules.Exclude)
                     {
-                        ValidateConstraintExpr("exclude", gd, dimDict);
+                        ValidateConstraintExpr("exclude", rule, dimDict);
                     }
                 }
             }

@@ -63,10 +63,10 @@ namespace MarkupGenerator.Core.TemplateExpressions
 					// SubParts exists and holds the operand.
 					CheckNumOfArgs(exprParts, 1);
 
-					ITemplateExpression resolverAlias = GetOperandByIndex(1)!;
-					AssertString(resolverAlias);
+					ITemplateExpression filePathExpr = GetOperandByIndex(1)!;
+					AssertString(filePathExpr);
 
-					return new IncludeExpr(resolverAlias);
+					return new IncludeExpr(filePathExpr);
 				}
 				case "config":
 				{
