@@ -6,7 +6,7 @@ namespace MarkupGenerator.Core.TemplateExpressions.Expressions;
 /// Equal binary operator.
 /// </summary>
 /// <remarks>
-/// (= OperandLeft OperandRight)
+/// (eq OperandLeft OperandRight)
 /// </remarks>
 internal class EqExpr : BooleanExpression
 {

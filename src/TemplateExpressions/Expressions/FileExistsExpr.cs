@@ -6,7 +6,7 @@ namespace MarkupGenerator.Core.TemplateExpressions.Expressions;
 /// Returns true if a specified file exists relative current directory.
 /// </summary>
 /// <remarks>
-/// (file-exists RelativeFilePath)
+/// (fileexists RelativeFilePath)
 /// </remarks>
 internal class FileExistsExpr : BooleanExpression
 {

@@ -6,7 +6,7 @@ namespace MarkupGenerator.Core.TemplateExpressions.Expressions;
 /// Checks if the parameter with the specified name is set.
 /// </summary>
 /// <remarks>
-/// (isSet ParamName)
+/// (isset ParamName)
 /// </remarks>
 internal class IsSetExpr : BooleanExpression
 {

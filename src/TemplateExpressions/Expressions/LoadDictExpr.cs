@@ -6,7 +6,7 @@ namespace MarkupGenerator.Core.TemplateExpressions.Expressions;
 /// Loads and merges a specific dictionary taking into account current resource dictionary.
 /// </summary>
 /// <remarks>
-/// (load-dict DictionaryRelativeFilePath)
+/// (loaddict DictionaryRelativeFilePath)
 /// </remarks>
 internal class LoadDictExpr : BooleanExpression
 {

@@ -6,7 +6,7 @@ namespace MarkupGenerator.Core.TemplateExpressions.Expressions;
 /// Not equal binary operator.
 /// </summary>
 /// <remarks>
-/// (!= OperandLeft OperandRight)
+/// (ne OperandLeft OperandRight)
 /// </remarks>
 internal class NeqExpr : EqExpr
 {

@@ -6,7 +6,7 @@ namespace MarkupGenerator.Core.TemplateExpressions.Expressions;
 /// Returns the first not null operand.
 /// </summary>
 /// <remarks>
-/// (notNull Operand1 Operand2 ...)
+/// (notnull Operand1 Operand2 ...)
 /// </remarks>
 internal class NotNullExpr : AnyExpression
 {
@@ -16,7 +16,7 @@ internal class NotNullExpr : AnyExpression
     }
 
     /// <summary>
-    /// Skips false, null and empty strings and returns the first other value. Example: (notNull ""
+    /// Skips false, null and empty strings and returns the first other value. Example: (notnull ""
     /// false x) yields x. Returns null when every operand is skipped or there are no operands.
     /// </summary>
     public override object? Evaluate(IGenerationContext ctx)

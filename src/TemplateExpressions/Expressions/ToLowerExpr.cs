@@ -8,7 +8,7 @@ namespace MarkupGenerator.Core.TemplateExpressions.Expressions;
 /// Returns a string converted to lower case.
 /// </summary>
 /// <remarks>
-/// (toLower StringValue)
+/// (lower StringValue)
 /// </remarks>
 internal class ToLowerExpr : StringExpression
 {

@@ -8,7 +8,7 @@ namespace MarkupGenerator.Core.TemplateExpressions.Expressions;
 /// Returns a string converted to upper case.
 /// </summary>
 /// <remarks>
-/// (toUpper StringValue)
+/// (upper StringValue)
 /// </remarks>
 internal class ToUpperExpr : StringExpression
 {
